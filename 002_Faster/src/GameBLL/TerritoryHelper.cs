@@ -4,9 +4,6 @@ namespace Faster.GameBLL
 
     using System.Security.Cryptography;
     using Faster.Entity;
-    using Faster.Interface;
-    using Faster.Log;
-    using Faster.GameBLL.MiniGame.Territory;
 
     #endregion
 

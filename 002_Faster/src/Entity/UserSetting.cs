@@ -1,0 +1,6 @@
+namespace Faster.Entity
+{
+    public class UserSetting
+    {
+    }
+}

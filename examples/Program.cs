@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using Faster.Entity;
+
+namespace Examples
+{
+    /// <summary>
+    /// One short command per part; see README.md.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string command = args.Length > 0 ? args[0] : "";
+            switch (command)
+            {
+                case "services":
+                    Services(args.Length > 1 ? args[1] : "ServiceLibrary.ComputerInfoService",
+                             args.Length > 2 ? args[2] : "GetComputerStats");
+                    return 0;
+                case "faster":
+                    Faster();
+                    return 0;
+                default:
+                    Console.Error.WriteLine("usage: Examples.exe services [SERVICE METHOD] | faster");
+                    return 2;
+            }
+        }
+
+        static void Services(string service, string method)
+        {
+            object result = RemotingHost.Invoke("ServiceLibrary", service, method);
+            IDictionary stats = result as IDictionary;
+            if (stats == null)
+            {
+                Console.WriteLine(result);
+                return;
+            }
+            foreach (DictionaryEntry entry in stats)
+                Console.WriteLine("{0}: {1}", entry.Key, entry.Value);
+        }
+
+        static void Faster()
+        {
+            PlantInfo rose = new PlantInfo { PlantID = 7, PlantName = "rose", PlantHP = 90 };
+            PlantInfo sameId = new PlantInfo { PlantID = 7, PlantName = "rose, refreshed", PlantHP = 40 };
+            PlantInfo tulip = new PlantInfo { PlantID = 8, PlantName = "tulip" };
+            Console.WriteLine("rose equals refreshed rose (same PlantID): {0}", rose.Equals(sameId));
+            Console.WriteLine("rose equals tulip: {0}", rose.Equals(tulip));
+
+            XmlSerializer serializer = new XmlSerializer(typeof(PlantInfo));
+            StringWriter xml = new StringWriter();
+            serializer.Serialize(xml, rose);
+            PlantInfo copy = (PlantInfo)serializer.Deserialize(new StringReader(xml.ToString()));
+            Console.WriteLine("after XML round trip: PlantID {0}, PlantName {1}, equals rose: {2}",
+                copy.PlantID, copy.PlantName ?? "(not kept)", copy.Equals(rose));
+            Console.WriteLine("list [rose] contains the copy: {0}", new List<PlantInfo> { rose }.Contains(copy));
+
+            UserInfo alice = new UserInfo { UserID = 3000000000L, UserName = "alice", Money = 10 };
+            UserInfo aliceLater = new UserInfo { UserID = 3000000000L, UserName = "alice", Money = 99 };
+            UserInfo bob = new UserInfo { UserID = 42, UserName = "bob" };
+            Console.WriteLine("alice equals alice later: {0}", alice.Equals(aliceLater));
+            Console.WriteLine("alice equals bob: {0}", alice.Equals(bob));
+        }
+    }
+}
