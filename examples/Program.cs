@@ -14,6 +14,19 @@ namespace Examples
     {
         public static int Main(string[] args)
         {
+            try
+            {
+                return Run(args);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("error: " + e.Message);
+                return 1;
+            }
+        }
+
+        static int Run(string[] args)
+        {
             string command = args.Length > 0 ? args[0] : "";
             switch (command)
             {
@@ -24,10 +37,14 @@ namespace Examples
                 case "faster":
                     Faster();
                     return 0;
-                default:
-                    Console.Error.WriteLine("usage: Examples.exe services [SERVICE METHOD] | faster");
-                    return 2;
+                case "mp4-to-aac":
+                    if (args.Length != 3)
+                        break;
+                    Mp4ToAac(args[1], args[2]);
+                    return 0;
             }
+            Console.Error.WriteLine("usage: Examples.exe services [SERVICE METHOD] | faster | mp4-to-aac IN.mp4 OUT.aac");
+            return 2;
         }
 
         static void Services(string service, string method)
@@ -41,6 +58,16 @@ namespace Examples
             }
             foreach (DictionaryEntry entry in stats)
                 Console.WriteLine("{0}: {1}", entry.Key, entry.Value);
+        }
+
+        static void Mp4ToAac(string input, string output)
+        {
+            using (Stream mp4 = File.OpenRead(input))
+            using (Stream aac = File.Create(output))
+            {
+                int tags = AacConverter.Convert(mp4, aac);
+                Console.WriteLine("{0}: {1} AAC frames, {2} bytes", output, tags - 1, aac.Length);
+            }
         }
 
         static void Faster()
