@@ -37,13 +37,21 @@ namespace Examples
                 case "faster":
                     Faster();
                     return 0;
+                case "wizard":
+                    if (args.Length != 2 || (args[1] != "website" && args[1] != "webproject"))
+                        break;
+                    string folder = AppDomain.CurrentDomain.BaseDirectory;
+                    WizardHost.Install(folder, folder);
+                    foreach (string line in WizardHost.Run(args[1] == "website"))
+                        Console.WriteLine(line);
+                    return 0;
                 case "mp4-to-aac":
                     if (args.Length != 3)
                         break;
                     Mp4ToAac(args[1], args[2]);
                     return 0;
             }
-            Console.Error.WriteLine("usage: Examples.exe services [SERVICE METHOD] | faster | mp4-to-aac IN.mp4 OUT.aac");
+            Console.Error.WriteLine("usage: Examples.exe services [SERVICE METHOD] | faster | mp4-to-aac IN.mp4 OUT.aac | wizard website|webproject");
             return 2;
         }
 
