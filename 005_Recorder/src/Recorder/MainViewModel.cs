@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.IO.IsolatedStorage;
 
 
-namespace Recorder
+namespace Recorder.ViewModels
 {
     public class MainViewModel : INotifyPropertyChanged
     {
