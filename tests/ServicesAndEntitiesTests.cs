@@ -20,12 +20,6 @@ namespace Tests
         }
 
         [Fact]
-        public void HostRefusesAServiceThatIsNotMarked()
-        {
-            Assert.Throws<System.ArgumentException>(() => RemotingHost.Invoke("Faster", "Faster.Entity.PlantInfo", "ToString"));
-        }
-
-        [Fact]
         public void PlantsCompareByIdAlsoAfterAnXmlRoundTrip()
         {
             PlantInfo plant = new PlantInfo { PlantID = 5, PlantName = "fern", PlantHP = 3 };

@@ -218,8 +218,7 @@ namespace FluorineFx.IO.Mp4
 
         private void ReadSampleOffsets(Box stbl)
         {
-            List<Box> tables = ReadBoxes(stbl.Body, stbl.End);
-            Box co64 = Find(tables, "co64");
+            Box co64 = Find(ReadBoxes(stbl.Body, stbl.End), "co64");
             Box stco = co64 ?? Child(stbl, "stco");
             _stream.Position = stco.Body + 4;
             long[] chunkOffsets = new long[_reader.ReadUInt32()];
