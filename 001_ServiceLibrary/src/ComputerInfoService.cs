@@ -17,7 +17,7 @@ namespace ServiceLibrary
             stats["os"] = Environment.OSVersion.ToString();
             stats["clr"] = Environment.Version.ToString();
 
-            double uptime = Environment.TickCount / 3600000;
+            double uptime = (uint)Environment.TickCount / 3600000.0;
 
             stats["uptime"] = uptime.ToString() + " :Hours";
 

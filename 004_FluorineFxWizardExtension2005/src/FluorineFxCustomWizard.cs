@@ -29,6 +29,7 @@ namespace FluorineFxWizardExtension2005
 					if ( keyLibrary != null )
 					{
 						object valueLibraryDir = keyLibrary.GetValue( "" );
+						keyLibrary.Close();
 						string fileName = System.IO.Path.Combine( valueLibraryDir as string, "FluorineFx.dll" );
 						vsWebSite.References.AddFromFile( fileName );
 
@@ -52,6 +53,7 @@ namespace FluorineFxWizardExtension2005
 					{
 						// Add file item templates
 						object value = rkFluorineFxPath.GetValue( "" );
+						rkFluorineFxPath.Close();
 						string installDir = value as string;
 						vsWebSite.Project.ProjectItems.AddFromDirectory( System.IO.Path.Combine( installDir, @"Templates" ) );
 					}
@@ -89,6 +91,7 @@ namespace FluorineFxWizardExtension2005
 					if ( keyLibrary != null )
 					{
 						object valueLibraryDir = keyLibrary.GetValue( "" );
+						keyLibrary.Close();
 						string fileName = System.IO.Path.Combine( valueLibraryDir as string, "FluorineFx.dll" );
 
 						VSProject2 vsProject = project.Object as VSProject2;

@@ -113,7 +113,7 @@ namespace Recorder
             // Marks the failure handled and falls back to the main page instead of letting the app
             // fail.
             e.Handled = true;
-            ((NavigationService)sender).Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+            ((PhoneApplicationFrame)sender).Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
         }
 
         // Code to execute on Unhandled Exceptions

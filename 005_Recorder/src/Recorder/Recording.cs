@@ -138,14 +138,16 @@ namespace Recorder
 
         public static Recording LoadFromFile(string recfilename)
         {
-            var loadstream = storage.OpenFile(recfilename, FileMode.Open);
-            BinaryReader reader = new BinaryReader(loadstream);
-            Recording p = new Recording();
-            p.Deserialize(reader);
-            reader.Close();
-            loadstream.Close();
+            using (var loadstream = storage.OpenFile(recfilename, FileMode.Open))
+            using (BinaryReader reader = new BinaryReader(loadstream))
+            {
+                Recording p = new Recording();
+                p.Deserialize(reader);
+                reader.Close();
+                loadstream.Close();
 
-            return p;
+                return p;
+            }
         }
 
         public void SaveToFile()

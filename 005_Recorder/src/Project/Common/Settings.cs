@@ -46,7 +46,7 @@ namespace Project.Common
             {4, new HouseApp("Detective Pro","","0b456f9c-e275-4fef-b148-853ef4cd3ce5","/Images/AppIcons/Detective.png",false)},
             {5, new HouseApp("Sunlight Pro","","6a6d6307-1e5c-4faa-8066-7e60ddf3921e","/Images/AppIcons/Sunlight.png",false)},
             {6, new HouseApp("Red Alert Pro","","1cac04b3-4f8d-46ee-adf7-b80cb65b61e0","/Images/AppIcons/RedAlert.png",false)},
-            {7, new HouseApp("Call Recorder Pro","Record your calls.","7f16d4e8-c64f-441b-8aa6-008675d213b4","/Images/AppIcons/RedAlert.png",true)}
+            {7, new HouseApp("Call Recorder Pro","Record your calls.","7f16d4e8-c64f-441b-8aa6-008675d213b4","/Images/AppIcons/RedAlert.png",false)}
         };
 
 		public static System.Collections.Generic.Dictionary<int, HouseApp> HouseApps
@@ -415,7 +415,7 @@ namespace Project.Common
 
                 System.Threading.Thread.CurrentThread.CurrentCulture = cultureInfo;
 
-                System.Threading.Thread.CurrentThread.CurrentCulture = cultureInfo;
+                System.Threading.Thread.CurrentThread.CurrentUICulture = cultureInfo;
 
                 if (adControl != null)
                 {
