@@ -19,37 +19,10 @@ namespace Recorder
         private bool isPlaying;
         private bool isSelected;
         private bool isFavorite;
-        private PropertyChangedEventHandler PropertyChangedEvent;
         public static IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication();
         public IsolatedStorageFileStream writestream = null;
 
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                PropertyChangedEventHandler handler = PropertyChangedEvent;
-                PropertyChangedEventHandler newHandler;
-                do
-                {
-                    newHandler = handler;
-                    PropertyChangedEventHandler tempHandler = (PropertyChangedEventHandler)Delegate.Combine(newHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref PropertyChangedEvent, tempHandler, newHandler);
-                }
-                while (handler != newHandler);
-            }
-            remove
-            {
-                PropertyChangedEventHandler handler = PropertyChangedEvent;
-                PropertyChangedEventHandler newHandler;
-                do
-                {
-                    newHandler = handler;
-                    PropertyChangedEventHandler tempHandler = (PropertyChangedEventHandler)Delegate.Remove(newHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref PropertyChangedEvent, tempHandler, newHandler);
-                }
-                while (handler != newHandler);
-            }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
         /// For deserialization
         /// </summary>
@@ -162,9 +135,9 @@ namespace Recorder
                     savestream.Close();
                 }
             }
-            if (Dispatcher.CheckAccess() && PropertyChangedEvent != null)
+            if (Dispatcher.CheckAccess() && PropertyChanged != null)
             {
-                PropertyChangedEvent(this, new PropertyChangedEventArgs("TitleAndDescription"));
+                PropertyChanged(this, new PropertyChangedEventArgs("TitleAndDescription"));
             }
         }
         public string ShareUrl
@@ -178,10 +151,10 @@ namespace Recorder
                 if (value != shareUrl)
                 {
                     shareUrl = value;
-                    if (PropertyChangedEvent != null && Dispatcher.CheckAccess())
+                    if (PropertyChanged != null && Dispatcher.CheckAccess())
                     {
-                        PropertyChangedEvent(this, new PropertyChangedEventArgs("ShareUrl"));
-                        PropertyChangedEvent(this, new PropertyChangedEventArgs("TitleAndDescription"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("ShareUrl"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("TitleAndDescription"));
                     }
                 }
             }
@@ -198,9 +171,9 @@ namespace Recorder
                 if (value != isPlaying && Dispatcher.CheckAccess())
                 {
                     isPlaying = value;
-                    if (PropertyChangedEvent != null)
+                    if (PropertyChanged != null)
                     {
-                        PropertyChangedEvent(this, new PropertyChangedEventArgs("IsPlaying"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("IsPlaying"));
                     }
                 }
             }
@@ -216,9 +189,9 @@ namespace Recorder
                 if (value != isSelected && Dispatcher.CheckAccess())
                 {
                     isSelected = value;
-                    if (PropertyChangedEvent != null)
+                    if (PropertyChanged != null)
                     {
-                        PropertyChangedEvent(this, new PropertyChangedEventArgs("IsSelected"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("IsSelected"));
                     }
                 }
             }
@@ -235,9 +208,9 @@ namespace Recorder
                 if (value != isFavorite && Dispatcher.CheckAccess())
                 {
                     isFavorite = value;
-                    if (PropertyChangedEvent != null)
+                    if (PropertyChanged != null)
                     {
-                        PropertyChangedEvent(this, new PropertyChangedEventArgs("IsFavorite"));
+                        PropertyChanged(this, new PropertyChangedEventArgs("IsFavorite"));
                     }
                 }
             }
@@ -399,9 +372,9 @@ namespace Recorder
 
         public void UpdateUI()
         {
-            if (PropertyChangedEvent != null)
+            if (PropertyChanged != null)
             {
-                PropertyChangedEvent.Invoke(this, new PropertyChangedEventArgs("TitleAndDescription"));
+                PropertyChanged.Invoke(this, new PropertyChangedEventArgs("TitleAndDescription"));
             }
         }
         public string GetSkydriveName()
