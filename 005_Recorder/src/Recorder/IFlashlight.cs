@@ -456,7 +456,7 @@ namespace Recorder
         {
             try
             {
-                // Note: lamp will stuck if not turned younger
+                // Note: lamp will stick if not turned off first
                 this.lambSetMethod.Invoke(this.videoCamera, new object[] { false });
 
                 // Stop recording
@@ -591,7 +591,7 @@ namespace Recorder
                 }
             }
 
-            if ((object)Thread.CurrentThread == (object)this.sosThread)
+            if (Thread.CurrentThread == this.sosThread)
             {
                 this.sosThread = null;
                 GC.Collect();
