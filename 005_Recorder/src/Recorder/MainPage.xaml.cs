@@ -173,7 +173,7 @@ namespace Recorder
 
             if (deviceLocked)
             {
-                refresh = lockCounter > 1 || adTimer == null || !isAdPubcenter;
+                refresh = lockCounter > LOCK_LIMIT || adTimer == null || !isAdPubcenter;
                 deviceLocked = false;
                 lockCounter = 0;
 
@@ -338,7 +338,7 @@ namespace Recorder
             if (isswitching)
             {
                 StatusBar.Text = "Light is being INITIALIZED...";
-                ThreadPool.QueueUserWorkItem((abc) =>
+                ThreadPool.QueueUserWorkItem((state) =>
                 {
                     if (toVcFlash)
                         Thread.Sleep(2500);
@@ -782,7 +782,7 @@ namespace Recorder
         private void ApplicationBarSendFeedback_Click(object sender, EventArgs e)
         {
             string body = "\n\n\n" + Project.Common.Settings.DeviceInfo;
-            string subject = "Feedback about Call Recorder v1.2";
+            string subject = "Feedback about Call Recorder " + App.APP_VERSION;
             if (!string.IsNullOrEmpty(IFlashlight.LastErrorMsg))
             {
                 NotificationBox.Show("Question", "Is call recorder working properly?",
@@ -792,7 +792,7 @@ namespace Recorder
                         }),
                         new NotificationBoxCommand("No", () =>
                         {
-                            body = string.Format("\n\n\n\nSome useful information about the last error.\nApp version: {0}\nDevice: {1}\nStatus message: {2}\nLast Error: {3}\n{4}", "v1.2", Project.Common.Settings.DeviceInfo, StatusBar.Text, IFlashlight.LastErrorMsg, IFlashlight.LastExceptionStackTr);
+                            body = string.Format("\n\n\n\nSome useful information about the last error.\nApp version: {0}\nDevice: {1}\nStatus message: {2}\nLast Error: {3}\n{4}", App.APP_VERSION, Project.Common.Settings.DeviceInfo, StatusBar.Text, IFlashlight.LastErrorMsg, IFlashlight.LastExceptionStackTr);
                             Project.Common.Settings.SendEmail("support@apps.example", subject, body);
                         })
                     );
@@ -1090,7 +1090,7 @@ namespace Recorder
         {
             if (!uiFullyLoaded)
             {
-                ThreadPool.QueueUserWorkItem((abc) =>
+                ThreadPool.QueueUserWorkItem((state) =>
                 {
                     Thread.Sleep(2000);
                     if (!uiFullyLoaded)
@@ -1107,7 +1107,7 @@ namespace Recorder
                 });
             }
 
-            ThreadPool.QueueUserWorkItem((abc) =>
+            ThreadPool.QueueUserWorkItem((state) =>
             {
                 Thread.Sleep(3000);
                 ProcessRecordings(null);
@@ -1527,7 +1527,7 @@ namespace Recorder
                     skydriveProgressBarText.Text = "上传前的处理。请稍候...";
                     SkydriveLogin.Margin = new Thickness(0, SkydriveLogin.Margin.Top - 33, 0, 0);
                     skydriveProgressOverlay.Show();
-                    ThreadPool.QueueUserWorkItem((abc) =>
+                    ThreadPool.QueueUserWorkItem((state) =>
                     {
                         ri.ProcessRecording();
                         ri.SaveToFile();
