@@ -344,7 +344,7 @@ namespace Project.Common
 			}
 			else if (needAskForAdSupport)
 			{
-				adPromptValue = Math.Min(adPromptValue * 2, AD_PROMT_INTERVAL + 50);
+				adPromptValue = Math.Min(adPromptValue * 2, AD_PROMT_INTERVAL + MAX_PROMT_INTERVAL);
 				SetValue<int>(AdNumberNextPromptKey, adPromptValue);
 
 				text = "If you like using the app, please support us by clicking advertisements once in a while. Thanks!";
