@@ -116,9 +116,6 @@ namespace Recorder
             {
                 Recording p = new Recording();
                 p.Deserialize(reader);
-                reader.Close();
-                loadstream.Close();
-
                 return p;
             }
         }
